@@ -125,7 +125,7 @@ namespace HandCarWash
                         configBundle.WashText = $"SHIFT + {configBundle.TriggerKey}";
                         break;
                     case 3:
-                        configBundle.ModifierKey = Keys.Alt;
+                        configBundle.ModifierKey = Keys.Menu;
                         configBundle.WashText = $"ALT + {configBundle.TriggerKey}";
                         break;
                     default:

@@ -83,7 +83,8 @@ namespace GTA
 
         public static Player Player { get; set; }
 
-        public static bool IsKeyPressed(Keys key) => Held.Contains(key.ToString());
+        // As in the game, only a virtual key (a key code with no modifier flags) can be down.
+        public static bool IsKeyPressed(Keys key) => (key & Keys.KeyCode) == key && Held.Contains(key.ToString());
 
         public static bool IsControlPressed(Control control) => Held.Contains(control.ToString());
     }

@@ -73,7 +73,7 @@ namespace HandCarWash.Tests
 
         [Theory]
         [InlineData("[KEYBINDS]\nUSE_KEY=F\nMODIFIER_KEY=2", "SHIFT + F", "ShiftKey F")]
-        [InlineData("[KEYBINDS]\nUSE_KEY=F\nMODIFIER_KEY=3", "ALT + F", "Alt F")]
+        [InlineData("[KEYBINDS]\nUSE_KEY=F\nMODIFIER_KEY=3", "ALT + F", "Menu F")]
         [InlineData("[KEYBINDS]\nUSE_CONTEXT_KEY=true", "~INPUT_CONTEXT~", "Context")]
         [InlineData("", "E", "E")]
         [InlineData("", "E", "VehicleHeadlight")]
