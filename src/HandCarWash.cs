@@ -146,10 +146,10 @@ namespace HandCarWash
 					{
 						CreateWorker(_stations[num]);
 					}
-					Function.Call((Hash)0xD716F30D8C8980E2, 0, 20, 0);
+					Function.Call(Hash.ADD_TO_CLOCK_TIME, 0, 20, 0);
 					_vehicle.DirtLevel = 0f;
 					GTA.UI.Screen.FadeIn(2500);
-					Function.Call((Hash)0xB138AAB8A70D3C69, "FRANKLIN_BIG_01");
+					Function.Call(Hash.PLAY_MISSION_COMPLETE_AUDIO, "FRANKLIN_BIG_01");
 					_vehicle.IsUndriveable = false;
 					Script.Wait(2100);
 					_scenarioManager.UseMobile(_lastWorker, true, _lastAttachedProp);
