@@ -62,20 +62,18 @@ namespace HandCarWash
 				{
 					if (_player.WantedLevel == 0)
 					{
-						StationData[] stations = _stations;
-						foreach (StationData stationData in stations)
+						foreach (StationData station in _stations)
 						{
-							stationData.ShowBlip();
+							station.ShowBlip();
 						}
 						_wasWantedLastFrame = false;
 					}
 				}
 				else if (_player.WantedLevel != 0)
 				{
-					StationData[] stations = _stations;
-					foreach (StationData stationData2 in stations)
+					foreach (StationData station in _stations)
 					{
-						stationData2.HideBlip();
+						station.HideBlip();
 					}
 					_wasWantedLastFrame = true;
 				}
@@ -159,11 +157,10 @@ namespace HandCarWash
 
 		private void OnAbort(object sender, EventArgs e)
 		{
-			StationData[] stations = _stations;
-			foreach (StationData stationData in stations)
+			foreach (StationData station in _stations)
 			{
-				stationData.DeleteBlip();
-				stationData.DeleteCheckpoint();
+				station.DeleteBlip();
+				station.DeleteCheckpoint();
 			}
 		}
 
@@ -214,7 +211,7 @@ namespace HandCarWash
 					_lastWorker.Delete();
 				}
 				Vector3 vector2 = _character.Position - vector;
-				float fHeading = (float)(Math.Atan2(vector2.Y, (double)vector2.X) * (180.0 / Math.PI)) - 90;
+				float fHeading = (float)(Math.Atan2(vector2.Y, vector2.X) * (180.0 / Math.PI)) - 90;
 				newWorker = World.CreatePed(station.PedWorkerPool[randomIndex], vector, fHeading);
 			}
             newWorker.Weapons.Give(WeaponHash.Snowball, 1, true, false);
