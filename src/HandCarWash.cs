@@ -82,8 +82,8 @@ namespace HandCarWash
 			{
 				return;
 			}
-			int num = WhichStationIsNearby(_vehicle.Position);
-			if (num == -1)
+			int stationIndex = WhichStationIsNearby(_vehicle.Position);
+			if (stationIndex == -1)
 			{
 				return;
 			}
@@ -103,20 +103,20 @@ namespace HandCarWash
 			{
 				GTA.UI.Screen.ShowHelpText(lang.CWASH_UPSIDEDO);
 			}
-			else if (!_config.SkipIsWashBlockedCheck && World.GetClosestVehicle(_stations[num].Position, 5f) != _vehicle)
+			else if (!_config.SkipIsWashBlockedCheck && World.GetClosestVehicle(_stations[stationIndex].Position, 5f) != _vehicle)
 			{
 				GTA.UI.Screen.ShowHelpText(lang.CWASH_BLOCKED);
 			}
 			else
 			{
-				int cost = _stations[num].Cost;
+				int cost = _stations[stationIndex].Cost;
 				if (_player.Money < cost)
 				{
 					GTA.UI.Screen.ShowHelpText(string.Format(lang.CWASH_NOMONEY, cost));
 				}
 				else
 				{
-					GTA.UI.Screen.ShowHelpText(_stations[num].CWASH_RIDEHLP_FORMATTED);
+					GTA.UI.Screen.ShowHelpText(_stations[stationIndex].CWASH_RIDEHLP_FORMATTED);
 					if (_config.UseContextKey)
 					{
 						if (!Game.IsControlPressed(GTA.Control.Context))
@@ -142,7 +142,7 @@ namespace HandCarWash
 					Script.Wait(2500);
 					if (_config.SpawnWorker)
 					{
-						CreateWorker(_stations[num]);
+						CreateWorker(_stations[stationIndex]);
 					}
 					Function.Call(Hash.ADD_TO_CLOCK_TIME, 0, 20, 0);
 					_vehicle.DirtLevel = 0f;
@@ -168,38 +168,38 @@ namespace HandCarWash
 		{
 			for (int i = 0; i < _stations.Length; i++)
 			{
-				ref StationData reference = ref _stations[i];
-				reference.CWASH_RIDEHLP_FORMATTED = string.Format(lang.CWASH_RIDEHLP, _config.WashText, reference.Cost);
-				if (reference.EnableBlip)
+				ref StationData station = ref _stations[i];
+				station.CWASH_RIDEHLP_FORMATTED = string.Format(lang.CWASH_RIDEHLP, _config.WashText, station.Cost);
+				if (station.EnableBlip)
 				{
-					reference.CreateBlip(_config.EnableFlashingBlips, _config.MergeBlipsWithVanilla, lang.BLIP_NAME);
+					station.CreateBlip(_config.EnableFlashingBlips, _config.MergeBlipsWithVanilla, lang.BLIP_NAME);
 				}
 				else
 				{
-					reference.BlipMarker = null;
+					station.BlipMarker = null;
 				}
-				if (reference.EnableCheckpoint)
+				if (station.EnableCheckpoint)
 				{
-					reference.CreateCheckpoint();
+					station.CreateCheckpoint();
 				}
 				else
 				{
-					reference.CheckpointID = -1;
+					station.CheckpointID = -1;
 				}
 			}
 		}
 
 		private void CreateWorker(StationData station)
 		{
-			Vector3 vector = station.Position + station.RelativeWorkerSpawnPoint;
-			bool arg = IsPedEligible(_lastWorker, vector);
+			Vector3 spawnPoint = station.Position + station.RelativeWorkerSpawnPoint;
+			bool canReuseWorker = IsPedEligible(_lastWorker, spawnPoint);
 			if (station.PedWorkerPool.Length == 0)
 			{
 				return;
 			}
 			int randomIndex = _random.Next(station.PedWorkerPool.Length);
 			Ped newWorker;
-			if (arg)
+			if (canReuseWorker)
 			{
 				_lastWorker.Task.ClearAllImmediately();
 				newWorker = _lastWorker;
@@ -210,9 +210,9 @@ namespace HandCarWash
 				{
 					_lastWorker.Delete();
 				}
-				Vector3 vector2 = _character.Position - vector;
-				float fHeading = (float)(Math.Atan2(vector2.Y, vector2.X) * (180.0 / Math.PI)) - 90;
-				newWorker = World.CreatePed(station.PedWorkerPool[randomIndex], vector, fHeading);
+				Vector3 toPlayer = _character.Position - spawnPoint;
+				float heading = (float)(Math.Atan2(toPlayer.Y, toPlayer.X) * (180.0 / Math.PI)) - 90;
+				newWorker = World.CreatePed(station.PedWorkerPool[randomIndex], spawnPoint, heading);
 			}
             newWorker.Weapons.Give(WeaponHash.Snowball, 1, true, false);
             newWorker.Weapons.Select(WeaponHash.Snowball);
