@@ -39,64 +39,64 @@ namespace HandCarWash
 
         public static LanguageContainer GetLanguagePack()
         {
-            string text;
+            string path;
             switch (Game.Language)
             {
                 case GTA.Language.American:
-                    text = LANG_AMERICAN_PATH;
+                    path = LANG_AMERICAN_PATH;
                     break;
                 case GTA.Language.Mexican:
-                    text = LANG_MEXICAN_PATH;
+                    path = LANG_MEXICAN_PATH;
                     break;
                 case GTA.Language.French:
-                    text = LANG_FRENCH_PATH;
+                    path = LANG_FRENCH_PATH;
                     break;
                 case GTA.Language.German:
-                    text = LANG_GERMAN_PATH;
+                    path = LANG_GERMAN_PATH;
                     break;
                 case GTA.Language.Italian:
-                    text = LANG_ITALIAN_PATH;
+                    path = LANG_ITALIAN_PATH;
                     break;
                 case GTA.Language.Spanish:
-                    text = LANG_SPANISH_PATH;
+                    path = LANG_SPANISH_PATH;
                     break;
                 case GTA.Language.Portuguese:
-                    text = LANG_PORTUGUESE_PATH;
+                    path = LANG_PORTUGUESE_PATH;
                     break;
                 case GTA.Language.Polish:
-                    text = LANG_POLISH_PATH;
+                    path = LANG_POLISH_PATH;
                     break;
                 case GTA.Language.Russian:
-                    text = LANG_RUSSIAN_PATH;
+                    path = LANG_RUSSIAN_PATH;
                     break;
                 case GTA.Language.Korean:
-                    text = LANG_KOREAN_PATH;
+                    path = LANG_KOREAN_PATH;
                     break;
                 case GTA.Language.Chinese:
-                    text = LANG_CHINESE_PATH;
+                    path = LANG_CHINESE_PATH;
                     break;
                 case GTA.Language.Japanese:
-                    text = LANG_JAPANESE_PATH;
+                    path = LANG_JAPANESE_PATH;
                     break;
                 case GTA.Language.ChineseSimplified:
-                    text = LANG_CHINESE_SIMPLIFIED_PATH;
+                    path = LANG_CHINESE_SIMPLIFIED_PATH;
                     break;
                 default:
                     return null;
             }
-            if (!File.Exists(text))
+            if (!File.Exists(path))
             {
-                if (text == LANG_AMERICAN_PATH)
+                if (path == LANG_AMERICAN_PATH)
                 {
                     return null;
                 }
-                text = LANG_AMERICAN_PATH;
-                if (!File.Exists(text))
+                path = LANG_AMERICAN_PATH;
+                if (!File.Exists(path))
                 {
                     return null;
                 }
             }
-            return JsonConvert.DeserializeObject<LanguageContainer>(File.ReadAllText(text));
+            return JsonConvert.DeserializeObject<LanguageContainer>(File.ReadAllText(path));
         }
 
         public static ConfigBundle GetConfig(ScriptSettings config)
