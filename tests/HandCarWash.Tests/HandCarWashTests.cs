@@ -11,7 +11,7 @@ using Xunit;
 
 namespace HandCarWash.Tests
 {
-    public class JobTests
+    public class HandCarWashTests
     {
         private const string AtStation = "money 100\ndrive 174 -1736 28.25";
 
